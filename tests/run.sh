@@ -19,9 +19,17 @@ start() {
 # answer TITLE KEY...: waits for the box named TITLE and presses the keys (Return: Yes or OK, Tab Return: No)
 answer() { timeout 20 xdotool search --sync --onlyvisible --name "^$1\$" > /dev/null && shift && xdotool key "$@" || kill $pid; }
 intact() { [ -f "$app/a.txt" ] && [ -f "$app/sub/b.txt" ] && [ -f "$user/c.txt" ] && [ -f "$app/Uninstall.exe" ]; }
+within() { for i in {1..50}; do "$@" && return; sleep 0.1; done; false; }
+empty() { [ -z "$(ls -A "$app")" ]; }
 
 test_log_answered_no_deletes_nothing() { start "${log[@]}"; answer Uninstall Tab Return; wait $pid && intact; }
 test_no_log_answered_no_says_cancelled() { start; answer Error Tab Return; answer OK Return; wait $pid && intact; }
+test_log_answered_yes_deletes_listed_files_and_itself() {
+  start "${log[@]}"; answer Uninstall Return; wait $pid &&
+    [ ! -e "$app/a.txt" ] && [ ! -e "$app/sub/b.txt" ] && [ ! -e "$user/c.txt" ] && [ -f "$app/keep.txt" ] &&
+    within [ ! -e "$app/Uninstall.exe" ]
+}
+test_no_log_answered_yes_empties_folder() { start; answer Error Return; wait $pid && within empty; }
 
 passed=0 failed=0
 for t in $(compgen -A function test_); do
