@@ -58,7 +58,8 @@ namespace Uninstall
                         temp = temp.Replace("$USER$", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Example Software Group\");
 
                         // Delete the file at the path given.
-                        File.Delete(temp);
+                        if (File.Exists(temp))
+                            File.Delete(temp);
                     }
 
                     selfDestruct();

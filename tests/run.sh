@@ -29,6 +29,9 @@ test_log_answered_yes_deletes_listed_files_and_itself() {
     [ ! -e "$app/a.txt" ] && [ ! -e "$app/sub/b.txt" ] && [ ! -e "$user/c.txt" ] && [ -f "$app/keep.txt" ] &&
     within [ ! -e "$app/Uninstall.exe" ]
 }
+test_log_with_gone_folder_and_blank_line_still_deletes_all() {
+  start MyApp '$APP$\gone\x.txt' '$APP$\a.txt' ''; answer Uninstall Return; wait $pid && [ ! -e "$app/a.txt" ] && within [ ! -e "$app/Uninstall.exe" ]
+}
 test_no_log_answered_yes_empties_folder() { start; answer Error Return; wait $pid && within empty; }
 
 passed=0 failed=0
