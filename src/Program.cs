@@ -16,12 +16,12 @@ namespace Uninstall
                 {
                     ProcessStartInfo Info = new ProcessStartInfo();
                     // del /s removes files but leaves folders, so the loop below deletes the
-                    // subdirectories; the cmd process is not awaited, so both run at once.
+                    // subdirectories once the cmd process has exited.
                     Info.Arguments = "/c del /q /s \"" + Application.StartupPath + "\"";
                     Info.WindowStyle = ProcessWindowStyle.Hidden;
                     Info.CreateNoWindow = true;
                     Info.FileName = "cmd.exe";
-                    Process.Start(Info);
+                    Process.Start(Info).WaitForExit();
 
                     string[] dirs = Directory.GetDirectories(Application.StartupPath);
                     foreach (string dir in dirs)
