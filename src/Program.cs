@@ -38,7 +38,7 @@ namespace Uninstall
             }
             else
             {
-                StreamReader streamReader = new StreamReader(Application.StartupPath + @"\install.log");
+                StreamReader streamReader = new StreamReader(new FileStream(Application.StartupPath + @"\install.log", FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete));
                 // The first line of the log is the display name, not a path, so it is read before
                 // the deletion loop.
                 string Name = streamReader.ReadLine(); // The software's name.
